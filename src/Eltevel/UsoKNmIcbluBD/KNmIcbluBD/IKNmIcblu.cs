@@ -7,7 +7,7 @@ namespace KNmIcbluBD
     [Guid("815FA750-DC71-4EA8-AFF1-3AFEB75D8D48")]
     public interface IKNmIcblu
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
